@@ -326,10 +326,10 @@ public class LevelSelection : MonoBehaviour
                 StartCoroutine(LoadLevel("LevelSelection"));
                 break;
             case "Share":
-                Application.OpenURL(moreLink);
+                Application.OpenURL(shareLink);
                 break;
             case "More":
-                Application.OpenURL(shareLink);
+                Application.OpenURL(moreLink);
                 break;
             case "privacy":
                 Application.OpenURL(privacylink);

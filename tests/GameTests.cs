@@ -73,6 +73,19 @@ public class GameTests
     }
 
     [Fact]
+    public void ShareMoreAndPrivacyOpenTheirOwnLinks()
+    {
+        Open("MainMenu");
+        LevelSelection menu = Object.FindObjectsOfType<LevelSelection>().Single();
+        Play("press Share");
+        Assert.Equal(menu.shareLink, Application.openedURL);
+        Play("press More");
+        Assert.Equal(menu.moreLink, Application.openedURL);
+        Play("press privacy");
+        Assert.Equal(menu.privacylink, Application.openedURL);
+    }
+
+    [Fact]
     public void ExitAsksFirstThenQuits()
     {
         Open("MainMenu");
