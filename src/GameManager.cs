@@ -373,6 +373,11 @@ public class GameManager : MonoBehaviour
                 }
             case "Yes":
                 {
+                    // Yes plays the rewarded video; HandleRewardedPanel gets how it ended.
+                    if (Advertisement.IsReady(placementID))
+                    {
+                        Advertisement.Show(placementID, new ShowOptions { resultCallback = HandleRewardedPanel });
+                    }
                     break;
                 }
             case "No":
@@ -433,9 +438,13 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-    public void HandleRewardedPanel()
+    public void HandleRewardedPanel(ShowResult result)
     {
-        
+        // Only a video watched to the end is rewarded; a skipped or failed one gives nothing.
+        if (result == ShowResult.Finished)
+        {
+            adReward();
+        }
     }
     public void IsLevelLoad(string name)
 	{
@@ -613,6 +622,9 @@ public class GameManager : MonoBehaviour
     // THis function is called when the user watch reward ads
     void adReward()
     {
+        // Ends the ShowPanel(2, 1f) calls that GameOver left waiting, so the game-over panel does
+        // not come back once play goes on.
+        StopAllCoroutines();
 
         switch (gameOverType)
         {

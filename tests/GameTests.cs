@@ -322,6 +322,32 @@ public class GameTests
     }
 
     [Fact]
+    public void YesAfterTimeUpPlaysTheVideoAndGivesTwentySeconds()
+    {
+        GameManager gm = StartLevel(0);
+        Play("wait 91.5", "press Yes");
+        Assert.Equal(1, Printed("the rewardedVideo video shows"));
+        Assert.True(gm.panels[3].activeSelf);
+        Play("wait 1.5");
+        Assert.Equal("00:18", gm.timeText.text);
+        Assert.False(gm.panels[2].activeSelf);
+    }
+
+    [Fact]
+    public void YesAfterLowHealthPlaysTheVideoAndRestoresThePlayer()
+    {
+        GameManager gm = StartLevel(0);
+        gm.fpsPlayer.hungerPoints = 90;
+        gm.fpsPlayer.thirstPoints = 50;
+        Play("hurt 95", "wait 1.5", "press Yes");
+        Assert.Equal(1, Printed("the rewardedVideo video shows"));
+        Play("wait 1.5");
+        Assert.Equal(new[] { 40f, 70, 50 }, new[] { gm.fpsPlayer.hitPoints, gm.fpsPlayer.hungerPoints, gm.fpsPlayer.thirstPoints });
+        Assert.True(gm.panels[3].activeSelf);
+        Assert.False(gm.panels[2].activeSelf);
+    }
+
+    [Fact]
     public void MineBeepsLouderAsThePlayerComesNear()
     {
         StartLevel(3);
