@@ -194,7 +194,7 @@ public static class Scenes
                     break;
                 case "wait":
                     Wait(Number(w[1]));
-                    return said;
+                    return "";
                 case "drag" when Application.loadedLevelName == "MainMenu":
                     Object.FindObjectsOfType<LevelSelection>()[0].OnPointerDrag();
                     break;

@@ -126,8 +126,7 @@ public class GameTests
     {
         PlayerPrefs.SetInt("UnlockLevel", 2);
         Open("LevelSelection");
-        Assert.Equal("1 2 3", string.Join(" ", Object.FindObjectsOfType<Button>().Where(b => b.interactable).Take(3).Select(b => b.name)));
-        Assert.Equal(3, Object.FindObjectsOfType<Button>().Count(b => !b.interactable));
+        Assert.Contains("buttons: 1, 2, 3, 4 (locked), 5 (locked), 6 (locked),", Scenes.Screen());
         Assert.Equal("no button 4 on screen\n", Scenes.Command("press 4"));
     }
 
