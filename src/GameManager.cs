@@ -118,10 +118,6 @@ public class GameManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Update forces timeScale back to 1 every frame. So the pause that ShowPanel sets by
-        // zeroing timeScale lasts only until the next frame, and the countdown keeps running while
-        // a panel is shown.
-        Time.timeScale = 1;
         timeLeft -= Time.deltaTime;
 		bottleText.text = bottleCounter.ToString () + "/" + totalBTarget.ToString ();
         // This formats whole minutes and seconds with two digits each. For example, 125.7 seconds
@@ -278,8 +274,7 @@ public class GameManager : MonoBehaviour
                 panels[i].SetActive(false);
             }
         }
-        // The freeze applies only until a button has been pressed. After any ClickEvents call,
-        // later panels leave time running.
+        // After No, time is left running.
         if (!isclicked)
         {Time.timeScale = 0;}
     }
@@ -300,7 +295,6 @@ public class GameManager : MonoBehaviour
     // On Click Events
     public void ClickEvents(string btnName)
     {
-        isclicked = true;
         switch (btnName)
         {
             case "Pause":
@@ -383,6 +377,7 @@ public class GameManager : MonoBehaviour
             case "No":
                 {
                     Time.timeScale = 1;
+                    isclicked = true;
                     fpsPlayer.SendMessage("Die");
                     GameOver();
                     break;

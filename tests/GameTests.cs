@@ -271,15 +271,19 @@ public class GameTests
     }
 
     [Fact]
-    public void PauseShowsItsPanelAndAnAdAndResumeReturns()
+    public void PauseShowsItsPanelAndAnAdStopsTheClockAndResumeReturns()
     {
         GameManager gm = StartLevel(0);
         Play("press Pause");
+        float left = gm.timeLeft;
+        Play("wait 3");
+        Assert.Equal(left, gm.timeLeft);
         Assert.True(gm.panels[0].activeSelf);
         Assert.Equal(1, Printed("a video ad shows"));
-        Play("press Resume");
+        Play("press Resume", "wait 1");
         Assert.False(gm.panels[0].activeSelf);
         Assert.True(gm.panels[3].activeSelf);
+        Assert.InRange(gm.timeLeft, left - 1.1f, left - 1);
     }
 
     // Completes the level and presses Next; returns the level that Next loaded.
@@ -312,11 +316,14 @@ public class GameTests
     }
 
     [Fact]
-    public void NoOnGameOverKillsThePlayer()
+    public void NoOnGameOverKillsThePlayerAndLeavesTheClockRunning()
     {
         GameManager gm = StartLevel(0);
-        Play("hurt 95", "wait 1.1", "press No", "wait 2");
+        Play("hurt 95", "wait 1.1", "press No");
+        float left = gm.timeLeft;
+        Play("wait 2");
         Assert.Equal(0, gm.fpsPlayer.hitPoints);
+        Assert.InRange(gm.timeLeft, left - 2.1f, left - 1.9f);
         Assert.True(gm.panels[2].activeSelf);
     }
 
