@@ -231,7 +231,7 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// GameOver can be reached every frame while the lose condition holds. The counter o limits the
-    /// ad to one showing, but the panel coroutine is started on each call.
+    /// ad to one showing, and the panel coroutine is started only while the panel is hidden.
     /// </summary>
     void GameOver()
     {
@@ -251,7 +251,10 @@ public class GameManager : MonoBehaviour
                 o++;
             }
 			healthLowWarninigsnd.SetActive(false);
-            StartCoroutine(ShowPanel(2, 1f));
+            if (!panels[2].activeSelf)
+            {
+                StartCoroutine(ShowPanel(2, 1f));
+            }
         }
 
     }
