@@ -390,9 +390,8 @@ public class GameManager : MonoBehaviour
 
 	public void LoadingFun (string name)
 	{
-		// Loading becomes false after the first load request completes. This keeps a second button
-		// press from starting another load.
-		if (Loading) {
+		// The shown loading panel keeps a second button press from starting another load.
+		if (Loading && !LoadingPanel.activeSelf) {
 			Time.timeScale = 1f;
 		LoadingPanel.SetActive (true);
 		LoadingDelayEM(name);

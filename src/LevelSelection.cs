@@ -154,9 +154,8 @@ public class LevelSelection : MonoBehaviour
 
         }
 
-        // Loading is cleared once a load begins, so later calls never open the panel or restart
-        // the bar.
-        if (Loading)
+        // Once the loading panel shows, later calls never open it again or restart the bar.
+        if (Loading && !LoadingPanel.activeSelf)
         {
             LoadingPanel.SetActive(true);
             LoadingDelayEM(levelName);

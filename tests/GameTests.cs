@@ -160,6 +160,8 @@ public class GameTests
         Assert.Equal(1, PlayerPrefs.GetInt("Level"));
         Assert.Equal(1, Printed("an interstitial shows"));
         Assert.Contains("LoadingBar", Scenes.Screen());
+        Play("press Back", "wait 1");
+        Assert.Equal("LevelSelection", Application.loadedLevelName);
         WaitFor(() => Application.loadedLevelName == "Level");
         Play("wait 0.1");
         Assert.Equal(1, GameManager.instance.lvlIndex);
@@ -298,11 +300,15 @@ public class GameTests
     [Fact]
     public void RestartMainMenuAndNextLoadTheirScenes()
     {
-        GameManager gm = StartLevel(3);
-        Play("press Pause", "press Restart", "wait 0.5");
-        Assert.InRange(gm.LoadingSlider.value, 0.1f, 2.9f);
-        WaitFor(() => GameManager.instance != gm);
-        Assert.Equal(3, GameManager.instance.lvlIndex);
+        // A second press while the bar fills would start a second load that races the first.
+        for (int run = 0; run < 3; run++)
+        {
+            GameManager gm = StartLevel(3);
+            Play("press Pause", "press Restart", "press MainMenu", "wait 2");
+            Assert.InRange(gm.LoadingSlider.value, 0.1f, 2.9f);
+            WaitFor(() => GameManager.instance != gm);
+            Assert.Equal(3, GameManager.instance.lvlIndex);
+        }
         Assert.Equal(1, Next(0));
 
         for (int run = 0; run < 10; run++)
