@@ -83,13 +83,13 @@ public class GameManager : MonoBehaviour
     //String
     string formattedTime;
 	// Indexes
-	int i;
+	int levelCompleteCount;
     int index;
-    int o;
-    int m;
+    int gameOverAdCount;
+    int nextPressCount;
     int n;
 
-    bool isclicked;
+    bool isNoClicked;
     private void Awake()
     {
         instance = this;
@@ -123,7 +123,7 @@ public class GameManager : MonoBehaviour
         // This formats whole minutes and seconds with two digits each. For example, 125.7 seconds
         // gives "02:05". The value is truncated, not rounded.
         formattedTime = ((int)(timeLeft / 60f)).ToString("00") + ":" + ((int)(timeLeft % 60f)).ToString("00");
-		timeText.text = formattedTime.ToString();
+		timeText.text = formattedTime;
 		starText.text = starsNum.ToString () + "/" + totalStars.ToString ();
        
 
@@ -180,8 +180,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Update calls this on every frame after a win condition is met. The counter i makes the fade,
-    /// unlock, ad and win panel happen only once per scene.
+    /// Update calls this on every frame after a win condition is met. levelCompleteCount makes
+    /// the fade, unlock, ad and win panel happen only once per scene.
     /// </summary>
     void LevelComplete()
     {
@@ -189,7 +189,7 @@ public class GameManager : MonoBehaviour
         lvlComplete = true;
        
        
-        if(i == 0)
+        if(levelCompleteCount == 0)
         {
                   
 			GameObject fadeobj = Instantiate(fpsPlayer.levelLoadFadeObj) ;
@@ -213,7 +213,7 @@ public class GameManager : MonoBehaviour
 
             StartCoroutine(ShowPanel(1, 1f));
             // After this runs once, later calls only keep setting lvlComplete.
-            i++;
+            levelCompleteCount++;
         }
 
     }
@@ -230,15 +230,15 @@ public class GameManager : MonoBehaviour
 	}
 
     /// <summary>
-    /// GameOver can be reached every frame while the lose condition holds. The counter o limits the
-    /// ad to one showing, and the panel coroutine is started only while the panel is hidden.
+    /// GameOver can be reached every frame while the lose condition holds. gameOverAdCount limits
+    /// the ad to one showing, and the panel coroutine is started only while the panel is hidden.
     /// </summary>
     void GameOver()
     {
         // Once a win is recorded, a later timeout or low health no longer shows the lose screen.
         if (!lvlComplete)
         {
-            if(o == 0)
+            if(gameOverAdCount == 0)
             {
                 if (Advertisement.IsReady())
                 {// if unity ad is not ready then the ads comes from admob
@@ -248,7 +248,7 @@ public class GameManager : MonoBehaviour
                 {
                     GoogleMobileAdsDemoScript.instance.ShowInterstitial();
                 }
-                o++;
+                gameOverAdCount++;
             }
 			healthLowWarninigsnd.SetActive(false);
             if (!panels[2].activeSelf)
@@ -278,7 +278,7 @@ public class GameManager : MonoBehaviour
             }
         }
         // After No, time is left running.
-        if (!isclicked)
+        if (!isNoClicked)
         {Time.timeScale = 0;}
     }
 
@@ -349,9 +349,9 @@ public class GameManager : MonoBehaviour
 		    case "Next":
                 {
                     
-                    // The counter m keeps repeated Next presses from advancing the saved level
-                    // more than once before the scene reloads.
-                    if(m == 0)
+                    // nextPressCount keeps repeated Next presses from advancing the saved level more
+                    // than once before the scene reloads.
+                    if(nextPressCount == 0)
                     {
                         PlayerPrefs.SetInt("Level", PlayerPrefs.GetInt("Level", 0) + 1);
                         // Past the last level, play wraps to a random level from 1 to 4. Range(1,
@@ -360,7 +360,7 @@ public class GameManager : MonoBehaviour
                         {
                             PlayerPrefs.SetInt("Level", UnityEngine.Random.Range(1, 5));
                         }
-                        m++;
+                        nextPressCount++;
                     }
 					
 					// The same scene is reloaded. SetLevelValues then reads the new "Level" value
@@ -380,7 +380,7 @@ public class GameManager : MonoBehaviour
             case "No":
                 {
                     Time.timeScale = 1;
-                    isclicked = true;
+                    isNoClicked = true;
                     fpsPlayer.SendMessage("Die");
                     GameOver();
                     break;
