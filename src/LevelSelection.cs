@@ -42,10 +42,11 @@ public class LevelSelection : MonoBehaviour
     public int bIndex;
 
     /// <summary>
-    /// j and k let only one Left or Right slide start per half second; Refresh clears them.
+    /// leftSlideCount and rightSlideCount let only one Left or Right slide start per half second;
+    /// Refresh clears them.
     /// </summary>
-    private int j;
-    private int k;
+    private int leftSlideCount;
+    private int rightSlideCount;
 
     private void Start()
     {
@@ -245,20 +246,20 @@ public class LevelSelection : MonoBehaviour
                 break;
 
             case "Left":
-                if (j == 0)
+                if (leftSlideCount == 0)
                 {
                     StartCoroutine(RightAndLeft(1));
-                    j++;
+                    leftSlideCount++;
                 }
-                // Both arrows clear the j/k lock after half a second, even when no slide started.
+                // Both arrows clear the slide lock after half a second, even when no slide started.
                 Invoke("Refresh", 0.5f);
                 break;
 
             case "Right":
-                if (k == 0)
+                if (rightSlideCount == 0)
                 {
                     StartCoroutine(RightAndLeft(0));
-                    k++;
+                    rightSlideCount++;
                 }
                 Invoke("Refresh", 0.5f);
                 break;
@@ -270,8 +271,8 @@ public class LevelSelection : MonoBehaviour
     }
     private void Refresh()
     {
-        j = 0;
-        k = 0;
+        leftSlideCount = 0;
+        rightSlideCount = 0;
     }
     IEnumerator RightAndLeft(int i)
     {
