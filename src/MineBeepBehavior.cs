@@ -19,8 +19,7 @@ public class MineBeepBehavior : MonoBehaviour {
 
     public void MineBeep()
     {
-        float distance = 0;
-        distance = Vector3.Distance(transform.position, GameManager.instance.fpsPlayer.transform.position);
+        float distance = Vector3.Distance(transform.position, GameManager.instance.fpsPlayer.transform.position);
 
         // Volume is 1 under 15 units, 0.25 from 15 to under 25, and silent beyond.
         if (distance <= 5f)
